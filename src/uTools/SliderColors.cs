@@ -1,0 +1,54 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+
+namespace uTools
+{
+    /// <summary>
+    /// (UI) SliderColors를 사용하면 Slider의 값에 따라 Color를 변경할 수 있습니다.
+    /// <para>[CF/SliderColors.cs]</para>
+    /// </summary>
+    public class SliderColors : MonoBehaviour
+    {
+        public Image target;
+        Slider mSlider;
+
+        public Color[] colors = new Color[] { Color.red, Color.yellow, Color.green };
+
+        void Start()
+        {
+            mSlider = GetComponent<Slider>();
+            if (mSlider == null)
+            {
+                Debug.LogError(" 'uSliderColors' can't find 'Slider'.");
+                // Without a Slider, no listener is added and the colour never changes.
+                return;
+            }
+            if (target == null)
+            {
+                // Falls back to the first Image on the slider or its children.
+                target = mSlider.GetComponentInChildren<Image>();
+            }
+
+            UnityAction<float> event1 = new UnityAction<float>(OnValueChanged);
+            mSlider.onValueChanged.AddListener(event1);
+            // Applies the starting colour once, since the listener fires only on changes.
+            OnValueChanged(mSlider.value);
+        }
+
+        public void OnValueChanged(float value)
+        {
+            // The value is assumed to be in 0 to 1. With three colours, 0.75 gives temp 1.5 and
+            // pos 1, so yellow and green are blended halfway. A value of 1 gives pos 2, which is
+            // green exactly.
+            float temp = (value * (this.colors.Length - 1));
+            int pos = Mathf.FloorToInt(temp);
+            Color color = colors[0];
+            if (pos + 1 < colors.Length)
+                color = Color.Lerp(colors[pos], colors[pos + 1], temp - pos);
+            else if (pos < colors.Length)
+                color = colors[pos];
+            target.color = color;
+        }
+    }
+}
