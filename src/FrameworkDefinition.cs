@@ -3,6 +3,26 @@ using UnityEngine;
 
 namespace CommonFramework
 {
+    /// <summary>
+    /// UI 그룹 : the value indexes BaseUIManager.m_uiGroupParents.
+    /// </summary>
+    public enum E_UI_GROUP
+    {
+        NORMAL = 0,
+        POPUP,
+        SYSTEM,
+    }
+
+    /// <summary>
+    /// 경로 유형 : 1회, 순환, 왕복
+    /// </summary>
+    public enum E_PATH_FOLLOW_TYPE
+    {
+        ONCE,
+        LOOP,
+        PINGPONG,
+    }
+
     public static class FrameworkDefinition
     {
         public      const   string  SCENE_MAIN_GAME_OBJECT_NAME     = "SceneMain";

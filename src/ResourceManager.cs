@@ -82,6 +82,46 @@ namespace CommonFramework
 		}
 
         /// <summary>
+        /// AssetBundle(로컬)에서 원하는 자원(리소스) 가져오기 : a pooled object first, else a new
+        /// instance of the bundle's asset (a texture's name gives the asset itself).
+        /// </summary>
+        public T GetResourceAtAssetBundle<T>(string bundleName, string resourceName) where T : UnityEngine.Object
+        {
+            bundleName = bundleName.ToLower();
+
+            var objectFromObjectPool = GameObjectSingleton<ObjectPoolManager>.Instance.GetObject(bundleName, resourceName);
+            if (objectFromObjectPool != null)
+            {
+                return objectFromObjectPool as T;
+            }
+
+            if (IsAssetBundleMode && m_assetBundleRepo.ContainsKey(bundleName))
+            {
+                return InstantiateResource(m_assetBundleRepo[bundleName].LoadAsset<T>(resourceName), bundleName, resourceName);
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// A new instance of the asset at INSTANTIATE_POS, its shaders restored and its pool key
+        /// set; a texture's name gives the asset itself.
+        /// </summary>
+        internal static T InstantiateResource<T>(T asset, string bundleName, string resourceName) where T : UnityEngine.Object
+        {
+            if (asset == null || FrameworkDefinition.CheckTextureResourceName(resourceName))
+            {
+                return asset;
+            }
+
+            T tempValue = (T)UnityEngine.Object.Instantiate(asset, FrameworkDefinition.INSTANTIATE_POS, Quaternion.identity);
+            FrameworkDefinition.RestoreShader(tempValue as GameObject);
+            ObjectPoolManager.ObjectPoolCtrlInit(tempValue, bundleName, resourceName);
+
+            return tempValue;
+        }
+
+        /// <summary>
         /// AssetBundle(로컬)에서 원하는 자원(리소스) 가져오기 (비동기로)
         /// </summary>
         public ResRequest GetResourceAsyncAtAssetBundle(string bundleName, string resourceName, bool needOrigin = false, bool isCheckObjectPool = true)
@@ -159,6 +199,21 @@ namespace CommonFramework
 		public UnityEngine.Object GetResource(string path, string resourceName)
 		{
 			return GetResource<UnityEngine.Object>(path, resourceName);
+		}
+
+		/// <summary>
+		/// 리소스 폴더(Resources)에서 원하는 자원(리소스) 가져오기 : a pooled object first, else a new
+		/// instance of the asset at path/resourceName (a texture's name gives the asset itself).
+		/// </summary>
+		public T GetResource<T>(string path, string resourceName) where T : UnityEngine.Object
+		{
+			var objectFromObjectPool = GameObjectSingleton<ObjectPoolManager>.Instance.GetObject(path, resourceName);
+			if (objectFromObjectPool != null)
+			{
+				return objectFromObjectPool as T;
+			}
+
+			return InstantiateResource(Resources.Load<T>(Path.Combine(path, resourceName)), path, resourceName);
 		}
 
 		/// <summary>

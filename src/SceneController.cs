@@ -7,6 +7,16 @@ using UnityEngine.SceneManagement;
 namespace CommonFramework
 {
     /// <summary>
+    /// A game's BaseUIManager.Init, run after each scene change.
+    /// </summary>
+    public delegate IEnumerator FuncUIManagerInit();
+
+    /// <summary>
+    /// A game's BaseUIManager.Clear, run before each scene change.
+    /// </summary>
+    public delegate void FuncUIManagerClear();
+
+    /// <summary>
     /// SceneMain
     /// </summary>
     public abstract class BaseSceneMain : MonoBehaviour
