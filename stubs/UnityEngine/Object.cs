@@ -174,6 +174,11 @@ namespace UnityEngine
             get { return m_transform; }
         }
 
+        public SceneManagement.Scene scene
+        {
+            get { return new SceneManagement.Scene { m_data = Root.m_scene }; }
+        }
+
         public bool activeSelf
         {
             get { return m_activeSelf; }
