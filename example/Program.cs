@@ -18,9 +18,9 @@ namespace Example
 
         /// <summary>
         /// The build list: the title holds the UIManager and SystemManager with their serialized
-        /// values, and each scene a root object named SceneMain.
+        /// values (setSystemManager may set more), and each scene a root object named SceneMain.
         /// </summary>
-        public static void AddScenes()
+        public static void AddScenes(Action<SystemManager> setSystemManager = null)
         {
             Host.AddScene("Title", () =>
             {
@@ -35,7 +35,11 @@ namespace Example
                 }));
                 uiManagerObject.SetActive(true);
 
-                new GameObject("SystemManager").AddComponent<SystemManager>();
+                var systemManagerObject = new GameObject("SystemManager");
+                systemManagerObject.SetActive(false);
+                var systemManager = systemManagerObject.AddComponent<SystemManager>();
+                setSystemManager?.Invoke(systemManager);
+                systemManagerObject.SetActive(true);
                 new GameObject("SceneMain").AddComponent<TitleSceneMain>();
             });
             Host.AddScene("Loading", () => new GameObject("SceneMain").AddComponent<GameSceneMain>());

@@ -284,11 +284,11 @@ namespace CommonFramework
                 // 씬 로딩 완료
                 m_sceneLoadProgress = asyncOperation.progress;
 
-                // 단독 씬(전환)일 경우, 씬 완료 후 이전 실행해야할 처리 실행
-				if (isSingleScene)
+                // 로딩 씬을 거친 경우, 씬 완료 후 로딩 씬 정리
+				if (isSingleScene && m_dontNeedLoadingSceneList.Contains(sceneIndex) == false)
 				{
-					// When a loading scene came first, it is torn down here before the target
-					// scene starts.
+					// The loading scene that came first is torn down here before the target scene
+					// starts.
 					beforeLoadScene();
 					yield return null;
 				}
@@ -488,7 +488,7 @@ namespace CommonFramework
 
 		private IEnumerator LoadSceneForTool(int sceneIndex, string bundleName, string sceneName)
 		{
-			AsyncOperation asyncOperation = null;
+			AsyncOperation asyncOperation = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Single);
 			yield return null;
 
 			// 씬 로딩 실행
