@@ -21,6 +21,11 @@ namespace CommonFramework
         private Action<SoundSource> m_callbackFinish;
 
         /// <summary>
+        /// 일시정지 여부
+        /// </summary>
+        private bool m_isPaused;
+
+        /// <summary>
         /// 초기화 처리
         /// </summary>
         public void Init(Action<SoundSource> callbackFinish)
@@ -64,6 +69,7 @@ namespace CommonFramework
         /// </summary>
         public void PauseAudio()
         {
+            m_isPaused = m_audioSource.isPlaying;
             m_audioSource.Pause();
         }
 
@@ -72,6 +78,7 @@ namespace CommonFramework
         /// </summary>
         public void ResumeAudio()
         {
+            m_isPaused = false;
             m_audioSource.UnPause();
         }
 
@@ -80,6 +87,7 @@ namespace CommonFramework
         /// </summary>
         public void StopAudio()
         {
+            m_isPaused = false;
             m_audioSource.Stop();
         }
 
@@ -88,9 +96,9 @@ namespace CommonFramework
         /// </summary>
         private IEnumerator CheckFinish()
         {
-            // isPlaying is also false while paused, so a paused sound counts as finished and its
-            // source goes back to the pool.
-            while (m_audioSource.isPlaying)
+            // isPlaying is also false while paused, so a paused sound waits until it is resumed
+            // or stopped.
+            while (m_audioSource.isPlaying || m_isPaused)
             {
                 yield return null;
             }
@@ -217,7 +225,7 @@ namespace CommonFramework
 
             m_bgmSource = GetSoundSource();
             m_bgmSource.gameObject.name = BGM_SOUND_SOURCE_NAME;
-            // Loops, so the finish callback fires only after StopBGM or a pause.
+            // Loops, so the finish callback fires only after it is stopped.
             m_bgmSource.PlayAudioClip(clip, true);
         }
 
@@ -294,14 +302,14 @@ namespace CommonFramework
 
                 soundSource = soundSourceObj.AddComponent<SoundSource>();
                 soundSource.Init(CallbackSoundSourceFinish);
-
-                // Only newly created sources are added to the active list here.
-                m_soundSourceList.Add(soundSource);
             }
             else
             {
                 soundSource = m_remainSoundSourceQueue.Dequeue();
             }
+
+            // New and queued sources alike join the active list.
+            m_soundSourceList.Add(soundSource);
 
             return soundSource;
         }

@@ -266,12 +266,12 @@ namespace UnityEngine
             var found = new List<T>();
             if (includeInactive || activeInHierarchy)
             {
-                CollectComponents(found, includeInactive);
+                CollectComponents(found, true, includeInactive);
             }
             return found.ToArray();
         }
 
-        internal void CollectComponents<T>(List<T> found, bool withChildren)
+        internal void CollectComponents<T>(List<T> found, bool withChildren, bool includeInactive = true)
         {
             foreach (Component component in m_components)
             {
@@ -284,7 +284,10 @@ namespace UnityEngine
             {
                 foreach (Transform child in m_transform.m_children)
                 {
-                    child.gameObject.CollectComponents(found, true);
+                    if (includeInactive || child.gameObject.activeSelf)
+                    {
+                        child.gameObject.CollectComponents(found, true, includeInactive);
+                    }
                 }
             }
         }
