@@ -58,8 +58,13 @@ namespace CommonFramework
             {
                 var tempAsset = m_assetBundleRepo[bundleName].LoadAsset<T>(resourceName);
 
+                // 원본 요청이면 프리팹 자체
+                if (needOrigin)
+                {
+                    tempValue = tempAsset;
+                }
                 // 텍스처는 리소스 매니저를 통해 오브젝트 생성 불가능 하므로
-                if (tempAsset != null && FrameworkDefinition.CheckTextureResourceName(resourceName) == false)
+                else if (tempAsset != null && FrameworkDefinition.CheckTextureResourceName(resourceName) == false)
                 {
                     // Spawns at a fixed framework position; textures are skipped and this returns
                     // null for them.
@@ -170,8 +175,7 @@ namespace CommonFramework
 				return objectFromObjectPool;
 			}
 
-			// The pool is checked before instantiating, so a new instance is made only when none
-			// is pooled.
+			// The pool is checked first; otherwise the prefab itself is given.
 			UnityEngine.Object tempObj = InstantiateFromAsset<UnityEngine.Object>(bundleName, resourceName, true);
 
             // ObjectPool 에서 사용하기 위해 초기화
