@@ -64,6 +64,7 @@ namespace CommonFramework
 
         public   void                       ReturnPoolItem( GameObject item )
         {
+            m_usingItem.Remove( item );
             ReturnPool( item );
         }
         public virtual void                 ReturnPoolAllItem()
