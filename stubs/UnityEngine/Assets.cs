@@ -255,8 +255,6 @@ namespace UnityEngine.Networking
             m_url = url;
         }
 
-        public string error { get; private set; }
-
         public static UnityWebRequest GetAssetBundle(string uri)
         {
             return new UnityWebRequest(uri);
@@ -284,7 +282,7 @@ namespace UnityEngine.Networking
             }
             catch (Exception e) when (e is IOException || e is HttpRequestException || e is UnauthorizedAccessException || e is UriFormatException)
             {
-                error = e.Message;
+                Debug.LogError(string.Format("UnityWebRequest {0}: {1}", m_url, e.Message));
             }
         }
     }

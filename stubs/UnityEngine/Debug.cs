@@ -94,11 +94,6 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
 
-        public static float time
-        {
-            get { return (float)Host.s_time; }
-        }
-
         public static int frameCount { get; internal set; }
     }
 

@@ -242,11 +242,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            return Array.Find(GetComponents(type), c => true);
-        }
-
         public Component[] GetComponents(Type type)
         {
             return m_components.FindAll(c => type.IsInstanceOfType(c) && !c.m_destroyed).ToArray();
@@ -316,11 +311,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return m_gameObject.GetComponent<T>();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return m_gameObject.GetComponents(type);
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)

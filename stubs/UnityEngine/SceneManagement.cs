@@ -61,18 +61,6 @@ namespace UnityEngine.SceneManagement
             get { return m_data == null ? -1 : m_data.BuildIndex; }
         }
 
-        public bool IsValid()
-        {
-            return m_data != null;
-        }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            var rootGameObjects = new List<GameObject>();
-            GetRootGameObjects(rootGameObjects);
-            return rootGameObjects.ToArray();
-        }
-
         /// <summary>
         /// The scene's objects without a parent, in creation order.
         /// </summary>
