@@ -69,7 +69,8 @@ namespace CommonFramework
         /// </summary>
         public void PauseAudio()
         {
-            m_isPaused = m_audioSource.isPlaying;
+            // A source that is already paused stays held until it is resumed or stopped.
+            m_isPaused = m_isPaused || m_audioSource.isPlaying;
             m_audioSource.Pause();
         }
 
@@ -234,11 +235,13 @@ namespace CommonFramework
         /// </summary>
         public void StopSound()
         {
-            // Loops over the active list, which also holds the BGM source, so this stops BGM too.
+            // Loops over the active list, which also holds the BGM source, so this stops BGM too
+            // and lets go of it.
             for (int i = 0; i < m_soundSourceList.Count; ++i)
             {
                 m_soundSourceList[i].StopAudio();
             }
+            m_bgmSource = null;
         }
 
         /// <summary>

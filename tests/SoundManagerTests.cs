@@ -97,6 +97,7 @@ namespace CommonFramework.Tests
             m_manager.PlaySound(m_clip);
 
             m_manager.PauseSound();
+            m_manager.PauseSound();
             Host.RunFrames(10, 0.1f);
             Assert.Empty(Playing);
 
@@ -108,6 +109,15 @@ namespace CommonFramework.Tests
             m_manager.PlaySound(m_clip);
             m_manager.StopSound();
             Assert.Empty(Playing);
+
+            // The stopped BGM source comes back as an effect, which a later PlayBGM leaves alone.
+            Host.RunFrame(0.1f);
+            for (int i = 0; i < 10; ++i)
+            {
+                m_manager.PlaySound(m_clip);
+            }
+            m_manager.PlayBGM(m_clip);
+            Assert.Equal(11, Playing.Count);
         }
 
         [Fact]
