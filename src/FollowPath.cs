@@ -72,6 +72,8 @@ namespace CommonFramework
 				return;
 
 			m_pathDefinition = pathDefinition;
+			// Reloads as Start does, for a path whose own Start has not run yet.
+			m_pathDefinition.LoadPathPointList();
 			m_pathPointListFromPath = m_pathDefinition.PathPointList;
 
 			// 경로 및 속력 초기화
@@ -191,6 +193,13 @@ namespace CommonFramework
 			{
 				// 완주 및 반복 횟수 증가
 				++m_followCount;
+
+				// The lap ends on the last point, where the target stands when it stops; a lap
+				// that goes on moves it on below.
+				if (targetObj != null)
+				{
+					targetObj.transform.position = m_pathPointList[m_pathPointList.Count - 1];
+				}
 				
 				// Raised on every completed lap, including the last one before stopping.
 				if(FinishFollowPathEvents != null)

@@ -56,11 +56,14 @@ namespace CommonFramework.Tests
         public void OnceAutoPlaysAlongThePointsAndStopsAfterOneLap()
         {
             FollowPath follower = NewFollower(NewPath(E_PATH_FOLLOW_TYPE.ONCE), true);
+            Vector3 atFinish = Vector3.zero;
+            follower.FinishFollowPathEvents += () => atFinish = follower.transform.position;
 
             List<Vector3> track = Track(follower, 6);
 
-            Assert.Equal(new[] { new Vector3(10.5f, 0f, 0f), new Vector3(11f, 0f, 0f), new Vector3(11f, 0.5f, 0f), new Vector3(11f, 0.5f, 0f), new Vector3(11f, 0.5f, 0f), new Vector3(11f, 0.5f, 0f) }, track);
+            Assert.Equal(new[] { new Vector3(10.5f, 0f, 0f), new Vector3(11f, 0f, 0f), new Vector3(11f, 0.5f, 0f), new Vector3(11f, 1f, 0f), new Vector3(11f, 1f, 0f), new Vector3(11f, 1f, 0f) }, track);
             Assert.Equal(1, m_laps);
+            Assert.True(atFinish == new Vector3(11f, 1f, 0f));
         }
 
         [Fact]
@@ -78,7 +81,7 @@ namespace CommonFramework.Tests
             Assert.True(track[5] == new Vector3(10f, 0f, 0f));
             Assert.True(track[6] == new Vector3(10.5f, 0f, 0f));
             Assert.Equal(2, m_laps);
-            Assert.True(track[13] == track[10]);
+            Assert.True(track[11] == new Vector3(10f, 0f, 0f) && track[13] == track[11]);
         }
 
         [Fact]
@@ -109,8 +112,8 @@ namespace CommonFramework.Tests
             Assert.True(Track(follower, 2)[1] == new Vector3(11f, 0f, 0f));
 
             follower.SetMoveSpeed(2f);
+            // A path made in this same frame, before its own Start has run.
             PathDefinition other = NewPath(E_PATH_FOLLOW_TYPE.ONCE, -5f);
-            Track(follower, 1);
             follower.SetPathDefinition(other);
             follower.Play();
             Assert.True(follower.transform.position == new Vector3(-5f, 0f, 0f));
