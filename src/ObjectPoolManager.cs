@@ -215,13 +215,19 @@ namespace CommonFramework
                 else
                 {
                     // 다른 AssetBundle에서 ObjectPool을 관리하려는 시도가 있을 수 있습니다.
-                    request = ResourceManager.Instance.GetResourceAsyncAtAssetBundle( objectPoolItem.BundleName, objectPoolItem.ResourceName, false, true );
+                    // The pool is skipped, so each copy is new and not one already pooled.
+                    request = ResourceManager.Instance.GetResourceAsyncAtAssetBundle( objectPoolItem.BundleName, objectPoolItem.ResourceName, false, false );
                     // When the bundle yields no request, the resource path is tried instead.
                     if( request == null )
                     {
                         // AssetBundle에서 ObjectPool이 없는 경우 ResourcePath에 있는지 확인
                         request = ResourceManager.Instance.GetResourceAsync( objectPoolItem.BundleName, objectPoolItem.ResourceName, false );
                         yield return null;
+                    }
+                    // Bundle copies are keyed by the lowercased bundle name that the getters look up.
+                    else
+                    {
+                        objectPoolItem.BundleName = objectPoolItem.BundleName.ToLower();
                     }
                 }
 

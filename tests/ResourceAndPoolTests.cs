@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -168,6 +169,25 @@ namespace CommonFramework.Tests
             Assert.Null(pool.GetObject("Prefabs", "Hero"));
             Assert.NotNull(pool.GetObject("characters", "Hero"));
             Assert.Null(pool.GetObject("Prefabs", "Rock"));
+        }
+
+        [Fact]
+        public void RegisteringABundleItemPoolsNewCopiesUnderTheLowercasedBundleName()
+        {
+            ResourceManager resourceManager = LoadBundles();
+            ObjectPoolManager pool = ObjectPoolManager.Instance;
+            var spark = (GameObject)resourceManager.GetResourceAtAssetBundle("effects", "Spark");
+            spark.GetComponent<ObjectPoolCtrl>().ReturnObjectPool();
+            pool.RegisterObject("effects", "Spark", false, 2);
+            pool.RegisterObject("Characters", "Hero", false, 1);
+            pool.RegisterStart(null);
+            Host.RunFrames(12, 0.1f);
+
+            // A pooled copy comes back by the capitalised name too, not a new active instance.
+            Assert.False(((GameObject)resourceManager.GetResourceAtAssetBundle("Characters", "Hero")).activeSelf);
+            // The copy already pooled is joined by two new ones, not put back twice.
+            var sparks = new[] { pool.GetObject("effects", "Spark"), pool.GetObject("effects", "Spark"), pool.GetObject("effects", "Spark") };
+            Assert.Equal(3, sparks.Distinct().Count(copy => copy != null));
         }
 
         [Fact]
