@@ -48,8 +48,10 @@ namespace CommonFramework
             m_currentDateTime = FrameworkDefinition.GetDateTime(serverTime);
 
             // The clock moves in whole one-second steps on Unity's scaled time, so it can lag by
-            // up to a second. UpdateTime is found by name, so renaming it stops the clock.
-            InvokeRepeating("UpdateTime", 0f, 1f);
+            // up to a second. UpdateTime is found by name, so renaming it stops the clock. A
+            // second Init replaces the earlier repeating call.
+            CancelInvoke("UpdateTime");
+            InvokeRepeating("UpdateTime", 1f, 1f);
         }
 
         void UpdateTime()

@@ -28,15 +28,17 @@ namespace CommonFramework.Tests
         {
             Assert.True((DateTime.UtcNow - DateTimeManager.Instance.CurrentDateTime).Duration() < TimeSpan.FromSeconds(1));
 
+            DateTimeManager.Instance.Init(1400000000000);
+            // A second Init, as after reconnecting, takes over the clock.
             DateTimeManager.Instance.Init(1500000000000);
             DateTime start = FrameworkDefinition.GetDateTime(1500000000000);
             Assert.Equal(start, DateTimeManager.Instance.CurrentDateTime);
 
             Host.RunFrames(25, 0.1f);
-            Assert.Equal(start.AddSeconds(3), DateTimeManager.Instance.CurrentDateTime);
+            Assert.Equal(start.AddSeconds(2), DateTimeManager.Instance.CurrentDateTime);
 
             Host.RunFrames(10, 0.1f);
-            Assert.Equal(start.AddSeconds(4), DateTimeManager.Instance.CurrentDateTime);
+            Assert.Equal(start.AddSeconds(3), DateTimeManager.Instance.CurrentDateTime);
         }
     }
 }

@@ -352,6 +352,14 @@ namespace UnityEngine
         {
             Host.InvokeRepeating(this, methodName, time, repeatRate);
         }
+
+        /// <summary>
+        /// Stops this behaviour's repeating calls of the named method.
+        /// </summary>
+        public void CancelInvoke(string methodName)
+        {
+            Host.CancelInvoke(this, methodName);
+        }
     }
 
     /// <summary>
