@@ -292,10 +292,12 @@ namespace CommonFramework
                 yield return webRequest.Send();
 
                 assetBundle = DownloadHandlerAssetBundle.GetContent(webRequest);
-                AssetBundleManifest mainAssetBundleManifest = assetBundle.LoadAsset<AssetBundleManifest>("AssetBundleManifest");
+                webRequest.Dispose();
+                // A failed download gives no manifest, so no bundle is loaded.
+                AssetBundleManifest mainAssetBundleManifest = assetBundle == null ? null : assetBundle.LoadAsset<AssetBundleManifest>("AssetBundleManifest");
                 
                 // All AppBundle names
-                string[] bundleNames = mainAssetBundleManifest.GetAllAssetBundles();
+                string[] bundleNames = mainAssetBundleManifest == null ? new string[0] : mainAssetBundleManifest.GetAllAssetBundles();
 
                 for (int i = 0; i < bundleNames.Length; i++)
                 {
@@ -311,9 +313,11 @@ namespace CommonFramework
                     yield return webRequest.Send();
 
                     assetBundle = DownloadHandlerAssetBundle.GetContent(webRequest);
+                    webRequest.Dispose();
 
-                    // Add AssetBundle
-                    m_assetBundleRepo.Add(bundleNames[i], assetBundle);
+                    // Add AssetBundle : a bundle that failed to download is left out
+                    if (assetBundle != null)
+                        m_assetBundleRepo.Add(bundleNames[i], assetBundle);
                 } // end for
             }
             else
@@ -321,8 +325,8 @@ namespace CommonFramework
                 Debugger.Error("Wrong AssetBundle download url");
             }
 
-            // The callback runs even when the URL is missing, so callers cannot tell success from
-            // failure this way.
+            // The callback runs even when the URL is missing or a download fails, so callers
+            // cannot tell success from failure this way.
             if (callbackLoadComplete != null)
                 callbackLoadComplete();
         }

@@ -131,7 +131,7 @@ namespace CommonFramework.Tests
         }
 
         [Fact]
-        public void AssetBundleLoadCallsBackWithoutAURLOrOutOfBundleMode()
+        public void AssetBundleLoadCallsBackWithoutAURLOutOfBundleModeOrAfterAFailedDownload()
         {
             ResourceManager resourceManager = ResourceManager.Instance;
             int calls = 0;
@@ -143,6 +143,20 @@ namespace CommonFramework.Tests
 
             Assert.Equal(2, calls);
             Assert.Contains("Wrong AssetBundle download url", Errors);
+
+            // No main bundle at the URL, then a manifest naming a bundle that is not there.
+            resourceManager.AssetBundleExtension = "unity3d";
+            resourceManager.AssetBundleDownloadUrl = new Uri(Path.Combine(m_folder, "Missing")).AbsoluteUri;
+            resourceManager.StartLoadAssetBundle(() => ++calls);
+            Host.RunFrames(3, 0.1f);
+            Assert.Equal(3, calls);
+
+            Write("Broken/LinuxPlayer/LinuxPlayer.unity3d", "manifest lost 0a1b");
+            resourceManager.AssetBundleDownloadUrl = new Uri(Path.Combine(m_folder, "Broken")).AbsoluteUri;
+            resourceManager.StartLoadAssetBundle(() => ++calls);
+            Host.RunFrames(4, 0.1f);
+            Assert.Equal(4, calls);
+            Assert.Null(resourceManager.GetResourceAtAssetBundle("lost", "Hero"));
         }
 
         [Fact]

@@ -244,7 +244,7 @@ namespace UnityEngine.Networking
     /// <summary>
     /// Downloads file:// URLs and http:// URLs on this machine when its Send operation completes.
     /// </summary>
-    public sealed class UnityWebRequest
+    public sealed class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient s_client = new HttpClient();
         private readonly string m_url;
@@ -271,6 +271,14 @@ namespace UnityEngine.Networking
         public AsyncOperation Send()
         {
             return new AsyncOperation(Download);
+        }
+
+        /// <summary>
+        /// Lets go of the downloaded data.
+        /// </summary>
+        public void Dispose()
+        {
+            m_text = null;
         }
 
         private void Download()
