@@ -251,8 +251,6 @@ namespace CommonFramework
 			}
 
 			AsyncOperation asyncOperation = null;
-			// Outside bundle mode no load is started, the operation stays null, and nothing after
-			// this point runs.
 			if (ResourceManager.Instance.IsAssetBundleMode)
 			{
                 // 단독 씬(전환)일 경우, SingleScene 으로 다음 씬 오픈
@@ -265,6 +263,11 @@ namespace CommonFramework
                 {
                     asyncOperation = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
                 }
+			}
+			else
+			{
+				// Outside bundle mode the scene comes from the build list, by the same name.
+				asyncOperation = SceneManager.LoadSceneAsync(sceneName, isSingleScene ? LoadSceneMode.Single : LoadSceneMode.Additive);
 			}
             yield return null;
 
@@ -406,6 +409,9 @@ namespace CommonFramework
                     {
                         // 추가 씬 Exit
                         m_additiveSceneMain.ExitScene();
+
+                        // 추가 씬 언로드
+                        SceneManager.UnloadSceneAsync(m_additiveSceneName);
 
                         // 씬 이름 초기화
                         m_additiveSceneName = string.Empty;

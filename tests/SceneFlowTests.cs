@@ -67,7 +67,7 @@ namespace CommonFramework.Tests
         }
 
         [Fact]
-        public void ChangeSceneByNameLoadsOnlyInAssetBundleMode()
+        public void ChangeSceneByNameLoadsInAndOutOfAssetBundleMode()
         {
             StartGame();
             ResourceManager.Instance.IsAssetBundleMode = true;
@@ -82,8 +82,9 @@ namespace CommonFramework.Tests
             SceneController.Instance.ChangeScene(E_SCENE.TITLE, "scenes", "Title");
             RunFrames();
 
-            Assert.Equal("Loading", SceneManager.GetActiveScene().name);
-            Assert.Equal("[Scene] Enter Loading", SceneLogs[SceneLogs.Count - 1]);
+            Assert.Equal("Title", SceneManager.GetActiveScene().name);
+            Assert.Equal("[Scene] Enter Title", SceneLogs[SceneLogs.Count - 1]);
+            Assert.Equal((int)E_SCENE.TITLE, SceneController.Instance.CurrentSceneIndex);
         }
 
         [Fact]
@@ -100,7 +101,7 @@ namespace CommonFramework.Tests
         }
 
         [Fact]
-        public void AddSceneEntersTheNewSceneAndExitsThePreviousAdditiveOne()
+        public void AddSceneEntersTheNewSceneAndExitsAndUnloadsThePreviousAdditiveOne()
         {
             StartGame();
             ResourceManager.Instance.IsAssetBundleMode = true;
@@ -114,6 +115,8 @@ namespace CommonFramework.Tests
 
             Assert.Equal(new[] { "[Scene] Enter Title", "[Scene] Enter Shop", "[Scene] Exit Shop", "[Scene] Enter Bag" }, SceneLogs);
             Assert.Equal("Bag", SceneController.Instance.AdditiveSceneName);
+            Assert.Null(SceneManager.GetSceneByName("Shop").name);
+            Assert.Equal(2, Object.FindObjectsOfType<GameSceneMain>().Length);
         }
 
         [Fact]

@@ -151,6 +151,34 @@ namespace UnityEngine.SceneManagement
             }
         }
 
+        /// <summary>
+        /// Destroys the first loaded scene of that name with its objects; another loaded scene
+        /// becomes active in its place.
+        /// </summary>
+        public static AsyncOperation UnloadSceneAsync(string sceneName)
+        {
+            SceneData data = s_loadedScenes.Find(scene => scene.Name == sceneName);
+            if (data == null)
+            {
+                throw new ArgumentException("Scene to unload is invalid");
+            }
+            return new AsyncOperation(() =>
+            {
+                foreach (GameObject go in Host.s_objects.ToArray())
+                {
+                    if (go.transform.parent == null && go.m_scene == data)
+                    {
+                        Host.DestroyNow(go);
+                    }
+                }
+                s_loadedScenes.Remove(data);
+                if (s_activeScene == data && s_loadedScenes.Count > 0)
+                {
+                    s_activeScene = s_loadedScenes[0];
+                }
+            });
+        }
+
         public static Scene GetSceneByBuildIndex(int buildIndex)
         {
             return new Scene { m_data = s_loadedScenes.Find(scene => scene.BuildIndex == buildIndex) };
