@@ -211,7 +211,7 @@ namespace CommonFramework
 				if (m_pathDefinition.IsPathFollowOnce == false)
 				{
 					// elapsedTime : [0 ~ totalTimeForAllPaths] 범위 유지
-					m_elapsedTime -= m_totalTimeForAllPaths;
+					m_elapsedTime %= m_totalTimeForAllPaths;
 
 					// 최대 횟수를 설정해논 경우, 횟수 초과하면 반복 처리하지 않는다.
 					bLoopProcess = m_maxFollowCountWhenLoopOrPingpong <= 0 || m_followCount < m_maxFollowCountWhenLoopOrPingpong;

@@ -96,6 +96,10 @@ namespace CommonFramework.Tests
             Assert.True(track[7] == new Vector3(10f, 0f, 0f));
             Assert.True(track[8] == new Vector3(10.5f, 0f, 0f));
             Assert.Equal(1, m_laps);
+
+            // A frame that spans two and a half laps.
+            Host.RunFrame(5f);
+            Assert.True(follower.transform.position == new Vector3(11f, 0.5f, 0f));
         }
 
         [Fact]
@@ -180,6 +184,14 @@ namespace CommonFramework.Tests
             Assert.Equal(Color.red, fill.color);
             slider.value = 1f;
             Assert.Equal(Color.green, fill.color);
+
+            // Another range: the value is placed within it.
+            slider.minValue = -100f;
+            slider.maxValue = 100f;
+            slider.value = 50f;
+            Assert.Equal(Color.Lerp(Color.yellow, Color.green, 0.5f), fill.color);
+            slider.value = -100f;
+            Assert.Equal(Color.red, fill.color);
         }
 
         [Fact]

@@ -38,10 +38,10 @@ namespace uTools
 
         public void OnValueChanged(float value)
         {
-            // The value is assumed to be in 0 to 1. With three colours, 0.75 gives temp 1.5 and
-            // pos 1, so yellow and green are blended halfway. A value of 1 gives pos 2, which is
-            // green exactly.
-            float temp = (value * (this.colors.Length - 1));
+            // The value is taken as a fraction of the slider's range first. With three colours,
+            // 0.75 of it gives temp 1.5 and pos 1, so yellow and green are blended halfway. The
+            // maximum gives pos 2, which is green exactly.
+            float temp = (Mathf.InverseLerp(mSlider.minValue, mSlider.maxValue, value) * (this.colors.Length - 1));
             int pos = Mathf.FloorToInt(temp);
             Color color = colors[0];
             if (pos + 1 < colors.Length)

@@ -184,5 +184,18 @@ namespace UnityEngine
         {
             return value < 0f ? 0f : (value > 1f ? 1f : value);
         }
+
+        public static float Clamp(float value, float min, float max)
+        {
+            return value < min ? min : (value > max ? max : value);
+        }
+
+        /// <summary>
+        /// Where value stands between a and b, from 0 to 1; 0 when a equals b.
+        /// </summary>
+        public static float InverseLerp(float a, float b, float value)
+        {
+            return a == b ? 0f : Clamp01((value - a) / (b - a));
+        }
     }
 }

@@ -36,7 +36,8 @@ namespace UnityEngine.UI
     }
 
     /// <summary>
-    /// The value stays in 0..1; setting a new one raises onValueChanged.
+    /// The value stays in minValue..maxValue, 0..1 unless set; setting a new one raises
+    /// onValueChanged.
     /// </summary>
     public class Slider : MonoBehaviour
     {
@@ -47,6 +48,12 @@ namespace UnityEngine.UI
         [SerializeField]
         private float m_value;
 
+        [field: SerializeField]
+        public float minValue { get; set; }
+
+        [field: SerializeField]
+        public float maxValue { get; set; } = 1f;
+
         public SliderEvent onValueChanged { get; } = new SliderEvent();
 
         public float value
@@ -54,7 +61,7 @@ namespace UnityEngine.UI
             get { return m_value; }
             set
             {
-                float newValue = Mathf.Clamp01(value);
+                float newValue = Mathf.Clamp(value, minValue, maxValue);
                 if (newValue != m_value)
                 {
                     m_value = newValue;
