@@ -64,14 +64,15 @@ namespace CommonFramework
         public T GetDataToType<T>(string dataName) where T : struct
         {
             object getData = null;
-            if (m_data.ContainsKey(dataName))
+            if (null != m_data && m_data.ContainsKey(dataName))
             {
                 getData = m_data[dataName];
             }
 
-            // The stored object is unboxed straight to T, so it must have been stored as exactly
-            // T; a boxed int read as long throws InvalidCastException.
-            return (T)getData;
+            // No data, a missing name or a null value gives default(T). Otherwise the stored
+            // object is unboxed straight to T, so it must have been stored as exactly T; a boxed
+            // int read as long throws InvalidCastException.
+            return null == getData ? default(T) : (T)getData;
         }
 
         /// <summary>

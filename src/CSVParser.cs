@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -99,7 +100,7 @@ namespace CommonFramework
                                     }
                                     else if (elementType == typeof(float))
                                     {
-                                        array.SetValue(float.Parse(arrayData[arrayIndex]), arrayIndex);
+                                        array.SetValue(float.Parse(arrayData[arrayIndex], CultureInfo.InvariantCulture), arrayIndex);
                                     }
                                     else if (elementType == typeof(bool))
                                     {
@@ -123,9 +124,9 @@ namespace CommonFramework
                         // int, float, bool
                         else if (fieldType == typeof(int) || fieldType == typeof(float) || fieldType == typeof(bool))
                         {
-                            // Float text is read with the current culture. Bool accepts True or
-                            // False in any case.
-                            fieldInfos[valueIndex].SetValue(t, Convert.ChangeType(values[valueIndex], fieldType));
+                            // Float text takes a dot as its decimal mark, whatever the culture.
+                            // Bool accepts True or False in any case.
+                            fieldInfos[valueIndex].SetValue(t, Convert.ChangeType(values[valueIndex], fieldType, CultureInfo.InvariantCulture));
                         }
                         // string
                         else if (fieldType == typeof(string))
@@ -250,7 +251,7 @@ namespace CommonFramework
                                     }
                                     else if (elementType == typeof(float))
                                     {
-                                        array.SetValue(float.Parse(arrayData[arrayIndex]), arrayIndex);
+                                        array.SetValue(float.Parse(arrayData[arrayIndex], CultureInfo.InvariantCulture), arrayIndex);
                                     }
                                     else if (elementType == typeof(bool))
                                     {
@@ -320,7 +321,7 @@ namespace CommonFramework
         /// </summary>
         private void SetData<T>(PropertyInfo propertyInfo, T t, string value) where T : new()
         {
-            propertyInfo.SetValue(t, Convert.ChangeType(value, propertyInfo.PropertyType), null);
+            propertyInfo.SetValue(t, Convert.ChangeType(value, propertyInfo.PropertyType, CultureInfo.InvariantCulture), null);
         }
         #endregion
 

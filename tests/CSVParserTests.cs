@@ -1,3 +1,4 @@
+using System.Globalization;
 using Xunit;
 
 namespace CommonFramework.Tests
@@ -21,6 +22,7 @@ namespace CommonFramework.Tests
         public string text;
         public float rate;
         public bool isSold;
+        public float[] weights;
     }
 
     public class ItemPropertyRow
@@ -40,13 +42,23 @@ namespace CommonFramework.Tests
 
     public class CSVParserTests : EngineTest
     {
-        private const string HEADER = "id,code,memo,list,grade,text,rate,sold\r\n";
+        private const string HEADER = "id,code,memo,list,grade,text,rate,sold,weights\r\n";
+
+        private readonly CultureInfo m_culture = CultureInfo.CurrentCulture;
+
+        public override void Dispose()
+        {
+            CultureInfo.CurrentCulture = m_culture;
+            base.Dispose();
+        }
 
         [Fact]
         public void ParseCSVFillsTheFieldsOfEachRowUnderItsJoinedKey()
         {
+            // Dot-decimal numbers on a device whose culture writes a decimal comma.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             string csv = HEADER
-                + "1,a,skip me,\"[1, 2]\",RARE,NONE,1.5,true\r\n"
+                + "1,a,skip me,\"[1, 2]\",RARE,NONE,1.5,true,\"[0.5, 2.25]\"\r\n"
                 + "2,b,skip,[],COMMON,\"Hello, world\\nbye\",0.25,False\r\n";
 
             var table = CSVParser.Instance.ParseCSV<ItemFieldRow>(csv);
@@ -59,6 +71,7 @@ namespace CommonFramework.Tests
             Assert.Equal(string.Empty, first.text);
             Assert.Equal(1.5f, first.rate);
             Assert.True(first.isSold);
+            Assert.Equal(new[] { 0.5f, 2.25f }, first.weights);
             ItemFieldRow second = table["2b"];
             Assert.Null(second.counts);
             Assert.Equal("Hello, world\nbye", second.text);
@@ -93,6 +106,7 @@ namespace CommonFramework.Tests
         [Fact]
         public void ParseCSV2FillsTheProperties()
         {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             string csv = HEADER + "7,z,skip,\"[RARE, COMMON]\",RARE,\"a, b\",2.5,TRUE\n";
 
             var table = CSVParser.Instance.ParseCSV_2<ItemPropertyRow>(csv);

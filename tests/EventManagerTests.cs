@@ -49,8 +49,13 @@ namespace CommonFramework.Tests
             m_manager.DispatchEvent(evt);
             m_manager.DispatchEvent(E_TEST_EVENT.HIT);
             m_manager.DispatchEvent(E_TEST_EVENT.DIE);
+            // A value read from an event with no data, or without that name, is the default.
+            m_manager.DispatchEvent(E_TEST_EVENT.HEAL);
+            var heal = new BaseEvent<E_TEST_EVENT>(E_TEST_EVENT.HEAL);
+            heal.SetData("by", "potion");
+            m_manager.DispatchEvent(heal);
 
-            Assert.Equal(new[] { "hit HIT 5", "hit HIT -1" }, m_received);
+            Assert.Equal(new[] { "hit HIT 5", "hit HIT -1", "heal 0 ", "heal 0 potion" }, m_received);
         }
 
         [Fact]
