@@ -152,16 +152,12 @@ namespace UnityEngine.SceneManagement
         }
 
         /// <summary>
-        /// Destroys the first loaded scene of that name with its objects; another loaded scene
-        /// becomes active in its place.
+        /// Destroys the first loaded scene of that name with its objects; the first loaded scene
+        /// left becomes active in its place.
         /// </summary>
         public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
             SceneData data = s_loadedScenes.Find(scene => scene.Name == sceneName);
-            if (data == null)
-            {
-                throw new ArgumentException("Scene to unload is invalid");
-            }
             return new AsyncOperation(() =>
             {
                 foreach (GameObject go in Host.s_objects.ToArray())
@@ -172,7 +168,7 @@ namespace UnityEngine.SceneManagement
                     }
                 }
                 s_loadedScenes.Remove(data);
-                if (s_activeScene == data && s_loadedScenes.Count > 0)
+                if (s_activeScene == data)
                 {
                     s_activeScene = s_loadedScenes[0];
                 }
