@@ -13,8 +13,8 @@ namespace CommonFramework
     /// </summary>
     public class CSVParser : ClassSingleton<CSVParser>
     {
-        private const string WINDOWS_DELIMITER = "\n";
-        private const string UNIX_DELIMITER = "\r\n";
+        private const string UNIX_DELIMITER = "\n";
+        private const string WINDOWS_DELIMITER = "\r\n";
         private const string MAC_DELIMITER = "\r";
 
         #region ParseCSV()
@@ -32,16 +32,16 @@ namespace CommonFramework
             string text = csvText;
             // "\r\n" must be replaced before a lone "\r". In the other order each CRLF would
             // become "\n\n" and add an empty row.
-            if (text.Contains(UNIX_DELIMITER))
+            if (text.Contains(WINDOWS_DELIMITER))
             {
-                text = text.Replace(UNIX_DELIMITER, WINDOWS_DELIMITER);
+                text = text.Replace(WINDOWS_DELIMITER, UNIX_DELIMITER);
             }
             if (text.Contains(MAC_DELIMITER))
             {
-                text = text.Replace(MAC_DELIMITER, WINDOWS_DELIMITER);
+                text = text.Replace(MAC_DELIMITER, UNIX_DELIMITER);
             }
             // Trim drops a trailing line break so the text does not end in an empty row.
-            string[] lines = text.Trim().Split(WINDOWS_DELIMITER.ToCharArray());
+            string[] lines = text.Trim().Split(UNIX_DELIMITER.ToCharArray());
 
             // For[1줄] : 2줄부터 Data
             for (int lineIndex = 1; lineIndex < lines.Length; lineIndex++)
@@ -191,15 +191,15 @@ namespace CommonFramework
 
             // Execute
             string text = csvText;
-            if (text.Contains(UNIX_DELIMITER))
+            if (text.Contains(WINDOWS_DELIMITER))
             {
-                text = text.Replace(UNIX_DELIMITER, WINDOWS_DELIMITER);
+                text = text.Replace(WINDOWS_DELIMITER, UNIX_DELIMITER);
             }
             if (text.Contains(MAC_DELIMITER))
             {
-                text = text.Replace(MAC_DELIMITER, WINDOWS_DELIMITER);
+                text = text.Replace(MAC_DELIMITER, UNIX_DELIMITER);
             }
-            string[] lines = text.Trim().Split(WINDOWS_DELIMITER.ToCharArray());
+            string[] lines = text.Trim().Split(UNIX_DELIMITER.ToCharArray());
 
             // For[1줄] : 2줄부터 Data
             for (int lineIndex = 1; lineIndex < lines.Length; lineIndex++)
