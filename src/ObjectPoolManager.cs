@@ -112,14 +112,14 @@ namespace CommonFramework
         /// </summary>
         public Object GetObject( string bundleName, string resourceName )
         {
-            var go = System.String.Format( "{0}/{1}", bundleName, resourceName );
+            var objectName = string.Format( "{0}/{1}", bundleName, resourceName );
 
             Object res = null;
-            if( m_objectPool.ContainsKey( go ) == true )
+            if( m_objectPool.ContainsKey( objectName ) == true )
             {
-                if( m_objectPool[ go ].Count != 0 )
+                if( m_objectPool[ objectName ].Count != 0 )
                 {
-                    res = m_objectPool[ go ].Dequeue();
+                    res = m_objectPool[ objectName ].Dequeue();
                     ( res as GameObject ).transform.parent = null;
                 }
             }

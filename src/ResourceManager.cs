@@ -94,7 +94,7 @@ namespace CommonFramework
         {
             bundleName = bundleName.ToLower();
 
-            var objectFromObjectPool = GameObjectSingleton<ObjectPoolManager>.Instance.GetObject(bundleName, resourceName);
+            var objectFromObjectPool = ObjectPoolManager.Instance.GetObject(bundleName, resourceName);
             if (objectFromObjectPool != null)
             {
                 return objectFromObjectPool as T;
@@ -139,7 +139,7 @@ namespace CommonFramework
             {
                 // A pooled object is returned first, so no bundle load starts when the pool
                 // already holds one.
-                var objectFromObjectPool = GameObjectSingleton<ObjectPoolManager>.Instance.GetObject(bundleName, resourceName);
+                var objectFromObjectPool = ObjectPoolManager.Instance.GetObject(bundleName, resourceName);
                 if (objectFromObjectPool != null)
                 {
                     return new ObjectPoolResRequest(objectFromObjectPool, resourceName);
@@ -169,7 +169,7 @@ namespace CommonFramework
             bundleName = bundleName.ToLower();
 
 			// ObjectPool 에서 가져오기를 원할 경우, 오브젝트 풀에 사용할 오브젝트 가 별도로 있더라도 반드시 프리팹 각체를 가져와야 한다.
-			var objectFromObjectPool = GameObjectSingleton<ObjectPoolManager>.Instance.GetObject(bundleName, resourceName);
+			var objectFromObjectPool = ObjectPoolManager.Instance.GetObject(bundleName, resourceName);
 			if (objectFromObjectPool != null)
 			{
 				return objectFromObjectPool;
@@ -211,7 +211,7 @@ namespace CommonFramework
 		/// </summary>
 		public T GetResource<T>(string path, string resourceName) where T : UnityEngine.Object
 		{
-			var objectFromObjectPool = GameObjectSingleton<ObjectPoolManager>.Instance.GetObject(path, resourceName);
+			var objectFromObjectPool = ObjectPoolManager.Instance.GetObject(path, resourceName);
 			if (objectFromObjectPool != null)
 			{
 				return objectFromObjectPool as T;
@@ -228,7 +228,7 @@ namespace CommonFramework
             // ObjectPool 에서 가져오기를 원할 경우, 오브젝트 풀에 사용할 오브젝트 가 별도로 있더라도 반드시 프리팹 각체를 가져와야 한다.
             if (isCheckObjectPool)
             {
-                var objectFromObjectPool = GameObjectSingleton<ObjectPoolManager>.Instance.GetObject(path, resourceName);
+                var objectFromObjectPool = ObjectPoolManager.Instance.GetObject(path, resourceName);
                 if (objectFromObjectPool != null)
                 {
                     return new ObjectPoolResRequest(objectFromObjectPool, resourceName);
