@@ -63,8 +63,7 @@ namespace CommonFramework
 
         public  static  GameObject  Instantiate( GameObject prefab )
         {
-            var go = (GameObject)UnityEngine.Object.Instantiate( prefab, INSTANTIATE_POS, Quaternion.identity );
-            return go;
+            return UnityEngine.Object.Instantiate( prefab, INSTANTIATE_POS, Quaternion.identity );
         }
 
         public static  DateTime     GetDateTime( long timeStamp )

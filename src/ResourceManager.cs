@@ -68,10 +68,10 @@ namespace CommonFramework
                 {
                     // Spawns at a fixed framework position; textures are skipped and this returns
                     // null for them.
-                    tempValue = (T)UnityEngine.Object.Instantiate(tempAsset, FrameworkDefinition.INSTANTIATE_POS, Quaternion.identity);
+                    tempValue = UnityEngine.Object.Instantiate(tempAsset, FrameworkDefinition.INSTANTIATE_POS, Quaternion.identity);
 
                     // Shaders are restored on the instance after it is spawned from the bundle.
-                    FrameworkDefinition.RestoreShader((tempValue as GameObject));
+                    FrameworkDefinition.RestoreShader(tempValue as GameObject);
                 }
             }
 
@@ -119,7 +119,7 @@ namespace CommonFramework
                 return asset;
             }
 
-            T tempValue = (T)UnityEngine.Object.Instantiate(asset, FrameworkDefinition.INSTANTIATE_POS, Quaternion.identity);
+            T tempValue = UnityEngine.Object.Instantiate(asset, FrameworkDefinition.INSTANTIATE_POS, Quaternion.identity);
             FrameworkDefinition.RestoreShader(tempValue as GameObject);
             ObjectPoolManager.ObjectPoolCtrlInit(tempValue, bundleName, resourceName);
 

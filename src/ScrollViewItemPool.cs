@@ -39,9 +39,7 @@ namespace CommonFramework
 
 		public override T GetItem<T>()
 		{
-			var item = base.GetItem<T>();
-
-			return item;
+			return base.GetItem<T>();
 		}
 
 		public override void Reposition()

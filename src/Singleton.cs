@@ -26,7 +26,7 @@ namespace CommonFramework
                     }
                     else
                     {
-                        _instance = objects[0] as T;
+                        _instance = objects[0];
                     }
                 }
 
@@ -70,7 +70,7 @@ namespace CommonFramework
                     }
                     else if( objects.Length == 1 )
                     {
-                        _instance = objects[0] as T;
+                        _instance = objects[0];
                     }
                     else
                     {

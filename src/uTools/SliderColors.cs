@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Events;
 
 namespace uTools
 {
@@ -30,8 +29,7 @@ namespace uTools
                 target = mSlider.GetComponentInChildren<Image>();
             }
 
-            UnityAction<float> event1 = new UnityAction<float>(OnValueChanged);
-            mSlider.onValueChanged.AddListener(event1);
+            mSlider.onValueChanged.AddListener(OnValueChanged);
             // Applies the starting colour once, since the listener fires only on changes.
             OnValueChanged(mSlider.value);
         }
@@ -41,7 +39,7 @@ namespace uTools
             // The value is taken as a fraction of the slider's range first. With three colours,
             // 0.75 of it gives temp 1.5 and pos 1, so yellow and green are blended halfway. The
             // maximum gives pos 2, which is green exactly.
-            float temp = (Mathf.InverseLerp(mSlider.minValue, mSlider.maxValue, value) * (this.colors.Length - 1));
+            float temp = Mathf.InverseLerp(mSlider.minValue, mSlider.maxValue, value) * (this.colors.Length - 1);
             int pos = Mathf.FloorToInt(temp);
             Color color = colors[0];
             if (pos + 1 < colors.Length)
