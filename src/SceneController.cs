@@ -113,7 +113,7 @@ namespace CommonFramework
         /// </summary>
 		public void ChangeScene<T>(T sceneIndex) where T : struct
 		{
-            // The boxing cast only succeeds when T is int; any other struct, such as an enum,
+            // The boxing cast succeeds when T is int or an int-based enum; any other struct
             // throws InvalidCastException.
             var index = (int)(object)sceneIndex;
 
@@ -371,7 +371,7 @@ namespace CommonFramework
 
 	        // Every scene needs a root object named SceneMain with a BaseSceneMain; if either is
 	        // missing, this throws.
-	        BaseSceneMain currentSceneMain = rootObjects.Find(obj => { return obj.name.Equals("SceneMain"); })
+	        BaseSceneMain currentSceneMain = rootObjects.Find(obj => { return obj.name.Equals(FrameworkDefinition.SCENE_MAIN_GAME_OBJECT_NAME); })
 		        .GetComponent<BaseSceneMain>();
 
 	        // 씬 로딩 전 체크사항 Preload
@@ -425,15 +425,14 @@ namespace CommonFramework
         {
             // 추가 씬 이름 할당
             m_additiveSceneName = additiveSceneName;
-            // Looked up by name, so an additive scene loaded by index arrives here with a null
-            // name.
+            // Looked up by name; a scene added by index arrives with its loaded scene's name.
             Scene loadScene = SceneManager.GetSceneByName(m_additiveSceneName);
 
             // rootGameObject(Canvas, Light, Camera 등) 가져와서 SceneMain 가지고 있는지 확인
             List<GameObject> rootObjects = new List<GameObject>();
             loadScene.GetRootGameObjects(rootObjects);
 
-            m_additiveSceneMain = rootObjects.Find(obj => { return obj.name.Equals("SceneMain"); })
+            m_additiveSceneMain = rootObjects.Find(obj => { return obj.name.Equals(FrameworkDefinition.SCENE_MAIN_GAME_OBJECT_NAME); })
                 .GetComponent<BaseSceneMain>();
 
             // 이펙트 셰이더 복원
@@ -468,7 +467,7 @@ namespace CommonFramework
 			// scene change.
 			yield return m_funcUIManagerInit();
 
-			m_currentSceneMain = rootObjects.Find(obj => { return obj.name.Equals("SceneMain"); })
+			m_currentSceneMain = rootObjects.Find(obj => { return obj.name.Equals(FrameworkDefinition.SCENE_MAIN_GAME_OBJECT_NAME); })
 			.GetComponent<BaseSceneMain>();
             m_currentSceneMain.EnterScene();
         }
@@ -522,7 +521,7 @@ namespace CommonFramework
 				List<GameObject> rootObjects = new List<GameObject>();
 				loadScene.GetRootGameObjects(rootObjects);
 
-				m_currentSceneMain = rootObjects.Find(obj => { return obj.name.Equals("SceneMain"); })
+				m_currentSceneMain = rootObjects.Find(obj => { return obj.name.Equals(FrameworkDefinition.SCENE_MAIN_GAME_OBJECT_NAME); })
 					.GetComponent<BaseSceneMain>();
 
 				// 현재 씬 진입 (NextScene)
